@@ -28,6 +28,7 @@ public class Weapon : MonoBehaviour
 	public int MaxCharge;
 	public int charge;
 	public float rechargeTime;
+	bool recharging;
 
 	public IEnumerator Shooting()
 	{
@@ -79,6 +80,9 @@ public class Weapon : MonoBehaviour
 
 	IEnumerator Recharge()
     {
+		if(recharging)
+			yield break;
+		recharging = true;
 		canShot = false;
 		if(Munition > MaxCharge)
         {
@@ -92,6 +96,7 @@ public class Weapon : MonoBehaviour
 			charge = Munition;
 			Munition = 0;
         }
+		recharging = false;
 		canShot = true;
     }
 }
