@@ -35,6 +35,7 @@ public class Network : MonoBehaviour
         socket.On("ShipServerRefresh", OnShipRefresh);
         socket.On("DestroyItem", OnDestroyItem);
         socket.On("CreateItem", OnAddItem);
+        socket.On("MoneyRefresh", OnMoneyRefresh);
     }
     void Update()
     {
