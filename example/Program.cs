@@ -228,7 +228,7 @@ public static class Program
     static void Show(GameObject go, string indent)
     {
         string text = go.GetComponent<Text>()?.text ?? go.GetComponent<InputField>()?.text ?? go.GetComponent<TextMesh>()?.text;
-        Console.WriteLine($"{indent}{go.name} active={go.activeSelf} position={go.transform.position} rotation={go.transform.eulerAngles}" + (text == null ? "" : $" text=\"{text}\""));
+        Console.WriteLine($"{indent}{go.name} active={go.activeSelf} position={go.transform.position} rotation={go.transform.eulerAngles}" + (text == null ? "" : $" text=\"{text}\"") + (go.transform is RectTransform r ? $" size={r.sizeDelta}" : ""));
         foreach (Transform child in Enumerable.Range(0, go.transform.childCount).Select(go.transform.GetChild))
             Show(child.gameObject, indent + "  ");
     }
@@ -255,7 +255,10 @@ public static class Program
                 Input.mousePosition = to;
                 break;
             case "frames": return int.Parse(arg);
-            case "show": Show(named ?? Engine.all.First(g => g.name == arg), ""); break;
+            case "show":
+                named ??= Engine.all.FirstOrDefault(g => g.name == arg);
+                if (named == null) Console.WriteLine("no object " + arg); else Show(named, "");
+                break;
             default: Console.WriteLine("Unknown command: " + line); break;
         }
         return 0;
@@ -273,6 +276,8 @@ public static class Program
         int wait = 0;
         for (long frame = 1; ; frame++)
         {
+            Engine.Frame();
+            if (wait > 0) wait--;
             while (wait == 0 && commands.TryTake(out string line))
             {
                 if (line == null)
@@ -282,8 +287,6 @@ public static class Program
                 }
                 Engine.Run(() => wait = Command(line));
             }
-            Engine.Frame();
-            if (wait > 0) wait--;
             long ahead = frame * 20 - clock.ElapsedMilliseconds;
             if (ahead > 0) Thread.Sleep((int)ahead);
         }

@@ -25,7 +25,7 @@ public class MenuTests
         Assert.Contains("[GUI] <size=16>", output);
         Assert.Contains("HealtText active=True position=(0.00, 0.00, 0.00) rotation=(0.00, 0.00, 0.00) text=\"100\"", output);
         Assert.Contains("text=\"250\"", output);
-        Assert.Matches("\n3 active=True.*\n  ItemIcon\\(Clone\\).*\n    Amount .*text=\"7\"\n    Name .*text=\"Helmet\"", output);
+        Assert.Matches("\n3 active=True.*\n  ItemIcon\\(Clone\\).*\n    Amount .*text=\"7\".*\n    Name .*text=\"Helmet\"", output);
     }
 
     [Fact]

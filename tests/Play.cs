@@ -63,3 +63,21 @@ static class Play
 
     public static string Login(string nick) => $"type LoginNick {nick}; type LoginPassword secret; click Login; frames 10";
 }
+
+static class Two
+{
+    // Two players on one game server stand-in; the second starts a moment after the first.
+    public static (string, string) Play(string first, string second)
+    {
+        string server = global::Play.Server(out var process);
+        using (process)
+        {
+            Task<string> a = global::Play.Player(first, server);
+            Thread.Sleep(200);
+            string b = global::Play.Player(second, server).Result;
+            string output = a.Result;
+            process.Kill();
+            return (output, b);
+        }
+    }
+}
