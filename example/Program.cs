@@ -60,8 +60,8 @@ public static class Program
         w.sname = name;
         w.damage = 20;
         w.cadency = 0.2f;
-        w.MaxCharge = w.charge = 10;
-        w.MaxMunition = w.Munition = 30;
+        w.MaxCharge = w.charge = 5;
+        w.MaxMunition = w.Munition = 15;
         w.rechargeTime = 1f;
         w.canon = Make("Canon", position + Vector3.forward * 0.3f, go).transform;
         w.bulletPref = bullet;
@@ -228,7 +228,7 @@ public static class Program
     static void Show(GameObject go, string indent)
     {
         string text = go.GetComponent<Text>()?.text ?? go.GetComponent<InputField>()?.text ?? go.GetComponent<TextMesh>()?.text;
-        Console.WriteLine($"{indent}{go.name} active={go.activeSelf} position={go.transform.position} rotation={go.transform.eulerAngles}" + (text == null ? "" : $" text=\"{text}\"") + (go.transform is RectTransform r ? $" size={r.sizeDelta}" : ""));
+        Console.WriteLine($"{indent}{go.name} active={go.activeSelf} position={go.transform.position} rotation={go.transform.eulerAngles}" + (text == null ? "" : $" text=\"{text}\"") + (go.transform is RectTransform r && r.sizeDelta.x != 0 ? $" size={r.sizeDelta}" : ""));
         foreach (Transform child in Enumerable.Range(0, go.transform.childCount).Select(go.transform.GetChild))
             Show(child.gameObject, indent + "  ");
     }

@@ -58,6 +58,7 @@ public class Weapon : MonoBehaviour
     {
 		if(charge > 0)
         {
+			Instantiate(bulletPref, pos, Quaternion.LookRotation(To));
 			if (!FindObjectOfType<PlayerMove>().inSafeZone)
 			{
 				RaycastHit hit;

@@ -49,6 +49,7 @@ namespace UnityEngine
             foreach (MonoBehaviour m in Scripts()) Call(m, "LateUpdate");
             foreach (MonoBehaviour m in Scripts(g => g.GetComponent<Animator>() != null)) Call(m, "OnAnimatorIK", 0);
             foreach (MonoBehaviour m in Scripts()) Call(m, "OnGUI");
+            foreach (GameObject g in all.Where(g => g.destroyed)) g.transform._parent?.children.Remove(g.transform);
             all.RemoveAll(g => g.destroyed);
             Input.EndFrame();
         }
