@@ -101,6 +101,15 @@ public static class Program
         return go;
     }
 
+    static GameObject Vehicle(string tag, Vector3 size)
+    {
+        GameObject go = Make(tag, Vector3.zero);
+        go.tag = tag;
+        go.AddComponent<Rigidbody>();
+        Box(go, size);
+        return go;
+    }
+
     static void World()
     {
         GameObject bullet = Make("Bullet", Vector3.zero);
@@ -123,10 +132,7 @@ public static class Program
         Ui<Text>("Amount", icon);
         Ui<Text>("Name", icon);
 
-        GameObject car = Make("Car", Vector3.zero);
-        car.tag = "Car";
-        car.AddComponent<Rigidbody>();
-        Box(car, new Vector3(2, 1, 4));
+        GameObject car = Vehicle("Car", new Vector3(2, 1, 4));
         Car c = car.AddComponent<Car>();
         c.maxMotorTorque = 5;
         c.maxSteeringAngle = 30;
@@ -143,10 +149,8 @@ public static class Program
             c.axleInfos.Add(axle);
         }
 
-        GameObject spaceship = Make("Ship", Vector3.zero);
-        spaceship.tag = "Spaceship";
-        spaceship.AddComponent<Rigidbody>();
-        Box(spaceship, new Vector3(3, 1, 4));
+        GameObject spaceship = Vehicle("Spaceship", new Vector3(3, 1, 4));
+        spaceship.name = "Ship";
         ship s = spaceship.AddComponent<ship>();
         s.Speed = 0.5f;
         s.RSpeed = 90;

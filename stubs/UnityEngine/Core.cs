@@ -16,8 +16,7 @@ namespace UnityEngine
 
         public static void Destroy(Object o)
         {
-            if (o is GameObject go) { foreach (GameObject g in go.Tree()) g.destroyed = true; }
-            else if (o is Component c) { c.destroyed = true; c.gameObject.components.Remove(c); }
+            foreach (GameObject g in ((GameObject)o).Tree()) g.destroyed = true;
         }
 
         public static void DontDestroyOnLoad(Object o) => (o as GameObject ?? (o as Component).gameObject).keep = true;
@@ -111,7 +110,6 @@ namespace UnityEngine
             Engine.all.Add(this);
         }
 
-        public GameObject gameObject => this;
         public bool active => activeSelf;
         public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
         public void SetActive(bool value) => activeSelf = value;

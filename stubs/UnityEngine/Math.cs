@@ -22,7 +22,6 @@ namespace UnityEngine
         public float this[int i] => i == 0 ? x : i == 1 ? y : z;
         public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
         public Vector3 normalized => magnitude > 1e-5f ? this / magnitude : zero;
-        public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public static Vector3 operator -(Vector3 a) => new Vector3(-a.x, -a.y, -a.z);
@@ -83,7 +82,6 @@ namespace UnityEngine
             return (d < 0 ? d + 360 : d) + 0f;
         }
 
-        public override string ToString() => eulerAngles.ToString();
     }
 
     public static class Mathf

@@ -67,8 +67,7 @@ namespace UnityEngine
 
     public struct AnimatorStateInfo
     {
-        internal string state;
-        public bool IsName(string name) => state == name;
+        public bool IsName(string name) => false;
     }
 
     // Keeps the parameters the scripts set; it plays no animation, so it is never in a named state.
@@ -97,8 +96,7 @@ namespace UnityEngine
 
     public class Material
     {
-        readonly Dictionary<int, float> floats = new Dictionary<int, float>();
-        public void SetFloat(int id, float value) => floats[id] = value;
+        public void SetFloat(int id, float value) { }
     }
 
     public static class Shader

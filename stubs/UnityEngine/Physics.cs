@@ -148,7 +148,7 @@ namespace UnityEngine
 
         static void Send(Component a, Component b, string phase)
         {
-            if (a is Collider2D x)
+            if (a is Collider2D)
             {
                 if (phase == "Enter") { Engine.Send(a.gameObject, "OnTriggerEnter2D", b); Engine.Send(b.gameObject, "OnTriggerEnter2D", a); }
             }
