@@ -1,5 +1,4 @@
 // Jobs 1 to 3: register, log in, play as a guest, run from the start as a player runs it.
-using System.Linq;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -17,7 +16,7 @@ public class MenuTests
     [Fact]
     public void LoginReadsTheAccountAndRefusesAWrongPassword()
     {
-        string nick = Play.Account(250, string.Join(";", System.Linq.Enumerable.Range(0, 25).Select(i => i == 3 ? "SID:2|AM:7|" : "SID:0|AM:0|")));
+        string nick = Play.Account(250, Play.Inventory((3, 2, 7)));
         string output = Play.Run($"type LoginNick {nick}; type LoginPassword wrong; click Login; show LoginStatus; frames 2; {Play.Login(nick)}; " +
             "show HealtText; press i; frames 2; show Money; show 3");
         Assert.Contains("text=\"<b><color=red>Nickname or password are invalid!</color></b>\"", output);

@@ -59,6 +59,14 @@ static class Play
         return nick;
     }
 
+    // An inventory string as InventoryManager writes it, with these items in these slots.
+    public static string Inventory(params (int slot, int id, int amount)[] items)
+    {
+        var im = new InventoryManager();
+        foreach (var (slot, id, amount) in items) im.inventory[slot] = new InventoryManager.Item(id, amount);
+        return im.ToStringInventory();
+    }
+
     public static int Money(string nick) => (int)Sql("SELECT `money` FROM `users` WHERE `nickname`=@nick", nick).ExecuteScalar();
 
     public static string Login(string nick) => $"type LoginNick {nick}; type LoginPassword secret; click Login; frames 10";

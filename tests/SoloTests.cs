@@ -28,7 +28,7 @@ public class SoloTests
     [Fact]
     public void InventoryShowsDragsDropsAndPicksUpStacking()
     {
-        string nick = Play.Account(30, string.Join(";", Enumerable.Range(0, 25).Select(i => i == 0 ? "SID:0|AM:2|" : i == 1 ? "SID:2|AM:1|" : "SID:0|AM:0|")));
+        string nick = Play.Account(30, Play.Inventory((0, 0, 2), (1, 2, 1)));
         string output = Play.Run($"{Play.Login(nick)}; press i; frames 2; show Money; mouse 100 400; mousedown 0; frames 1; mouse 228 400; frames 2; mouseup 0; frames 2; show 0; show 2; " +
             "mousedown 1; frames 1; mouseup 1; frames 1; show 2; show ItemDrop(Clone); press i; mouse 0 0; frames 2; hold w; frames 10; release w; press i; frames 2; show 2; show ItemDrop(Clone)");
         Assert.Contains("Money active=True position=(0.00, 0.00, 0.00) rotation=(0.00, 0.00, 0.00) text=\"30\"", output);

@@ -1,5 +1,4 @@
 // Jobs between players (4, 9, 10, and the parts of 7 and 11 that cross), two players run from the start on one game server stand-in.
-using System.Linq;
 using Xunit;
 
 public class TwoPlayerTests
@@ -47,7 +46,7 @@ public class TwoPlayerTests
     [Fact]
     public void ADroppedItemAppearsForTheOtherAndGoesWhenPickedUp()
     {
-        string owner = Play.Account(0, string.Join(";", System.Linq.Enumerable.Range(0, 25).Select(i => i == 0 ? "SID:1|AM:3|" : "SID:0|AM:0|")));
+        string owner = Play.Account(0, Play.Inventory((0, 1, 3)));
         var (picker, dropper) = Two.Play("type Nick ann; click SetNick; frames 90; show ItemDrop(Clone); hold w; frames 10; release w; frames 30; press i; frames 2; show 0",
             $"{Play.Login(owner)}; frames 40; press i; frames 2; mouse 100 400; mousedown 1; frames 1; mouseup 1; frames 2; show ItemDrop(Clone); frames 100; show ItemDrop(Clone)");
         Assert.Contains("ItemDrop(Clone) active=True position=(0.00, 0.00, 1.00)", picker);
