@@ -115,11 +115,12 @@ namespace UnityEngine
 
             var now = new HashSet<(Component, Component)>();
             var boxes = All<Collider>().Where(c => c.enabled).ToList();
+            var moving = boxes.Select(c => c.GetComponent<Rigidbody>() != null).ToList();
             for (int i = 0; i < boxes.Count; i++)
                 for (int j = i + 1; j < boxes.Count; j++)
                 {
                     Collider a = boxes[i], b = boxes[j];
-                    if (a.GetComponent<Rigidbody>() == null && b.GetComponent<Rigidbody>() == null) continue;
+                    if (!moving[i] && !moving[j]) continue;
                     if (Overlap(a.min, a.max, b.min, b.max, 3)) now.Add((a, b));
                 }
             var flat = All<Collider2D>().Where(c => c.enabled).ToList();
