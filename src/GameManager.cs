@@ -51,7 +51,7 @@ public class GameManager : MonoBehaviour
         string LNick = GameObject.Find("LoginNick").GetComponent<InputField>().text;
         string LPassword = GameObject.Find("LoginPassword").GetComponent<InputField>().text;
 
-        string query = string.Format("`users` WHERE `nickname` LIKE '{0}' AND `password` LIKE '{1}'", MySqlHelper.EscapeString(LNick), MySqlHelper.EscapeString(MD5Convert(LPassword)));
+        string query = string.Format("`users` WHERE `nickname` = '{0}' AND `password` = '{1}'", MySqlHelper.EscapeString(LNick), MySqlHelper.EscapeString(MD5Convert(LPassword)));
         MySqlDataReader result = ASql.Select(query);
         if (result.HasRows) {
             while (result.Read()){
@@ -91,7 +91,7 @@ public class GameManager : MonoBehaviour
 
         MySqlDataReader result = ASql.Select(query);
         Debug.Log(REmail);
-        REmail = new Regex("[*'\",_&#^@]").Replace(REmail, ",");
+        REmail = new Regex("[*'\",&#^]").Replace(REmail, ",");
         Debug.Log(REmail);
         if (result.HasRows) {
             GameObject.Find("RegisterStatus").GetComponent<Text>().text = "<b><color=red>Nick or email already used!</color></b>";

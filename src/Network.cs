@@ -1,6 +1,7 @@
 using SocketIO;
 using System.Collections.Generic;
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 using System.Data;
@@ -56,8 +57,8 @@ public class Network : MonoBehaviour
                 bool GOinVehicle = LocalPlayerPrefab.GetComponent<PlayerMove>().inVehicle;
                 int GOmoney = LocalPlayerPrefab.GetComponent<PlayerMove>().money;
 
-                string str = string.Format("{{\"x\":\"{0}\", \"y\":\"{1}\", \"z\":\"{2}\", \"rx\":\"{3}\", \"ry\":\"{4}\", \"rz\":\"{5}\", \"sx\":\"{6}\", \"sy\":\"{7}\", \"sz\":\"{8}\", \"speed\":\"{9}\", \"healt\":\"{10}\", \"nick\":\"{11}\", \"aim\":\"{12}\", \"inVehicle\":\"{13}\", \"money\":\"{14}\", \"gun\":\"{15}\"}}"
-                    , GOpos.x, GOpos.y, GOpos.z, GOrot.x, GOrot.y, GOrot.z, GOsp.x, GOsp.y, GOsp.z, GOspeed, GOhealt, GOnick, GOaim, GOinVehicle, GOmoney, LocalPlayerPrefab.GetComponent<PlayerController>().i);
+                string str = string.Format(CultureInfo.InvariantCulture, "{{\"x\":\"{0}\", \"y\":\"{1}\", \"z\":\"{2}\", \"rx\":\"{3}\", \"ry\":\"{4}\", \"rz\":\"{5}\", \"sx\":\"{6}\", \"sy\":\"{7}\", \"sz\":\"{8}\", \"speed\":\"{9}\", \"healt\":\"{10}\", \"nick\":\"{11}\", \"aim\":\"{12}\", \"inVehicle\":\"{13}\", \"money\":\"{14}\", \"gun\":\"{15}\"}}"
+                    , GOpos.x, GOpos.y, GOpos.z, GOrot.x, GOrot.y, GOrot.z, GOsp.x, GOsp.y, GOsp.z, GOspeed, GOhealt, GOnick.Replace("\\", "\\\\").Replace("\"", "\\\""), GOaim, GOinVehicle, GOmoney, LocalPlayerPrefab.GetComponent<PlayerController>().i);
                 socket.Emit("PosRefresh", new JSONObject(str));
                 Debug.Log("Send");
 
@@ -71,7 +72,7 @@ public class Network : MonoBehaviour
 
                         int index = cars.IndexOf(car.GetComponent<Car>());
 
-                        string c=String.Format("{{\"id\":\"{0}\", \"inUse\":\"true\", \"x\":\"{1}\", \"y\":\"{2}\", \"z\":\"{3}\", \"rx\":\"{4}\", \"ry\":\"{5}\", \"rz\":\"{6}\"}}"
+                        string c=String.Format(CultureInfo.InvariantCulture, "{{\"id\":\"{0}\", \"inUse\":\"true\", \"x\":\"{1}\", \"y\":\"{2}\", \"z\":\"{3}\", \"rx\":\"{4}\", \"ry\":\"{5}\", \"rz\":\"{6}\"}}"
                         ,index,Carpos.x, Carpos.y, Carpos.z, Carrot.x, Carrot.y, Carrot.z);
                         socket.Emit("CarRefresh", new JSONObject(c));
                     }
@@ -83,7 +84,7 @@ public class Network : MonoBehaviour
 
                         int index = ships.IndexOf(car.GetComponent<ship>());
 
-                        string c = String.Format("{{\"id\":\"{0}\", \"inUse\":\"true\", \"x\":\"{1}\", \"y\":\"{2}\", \"z\":\"{3}\", \"rx\":\"{4}\", \"ry\":\"{5}\", \"rz\":\"{6}\"}}"
+                        string c = String.Format(CultureInfo.InvariantCulture, "{{\"id\":\"{0}\", \"inUse\":\"true\", \"x\":\"{1}\", \"y\":\"{2}\", \"z\":\"{3}\", \"rx\":\"{4}\", \"ry\":\"{5}\", \"rz\":\"{6}\"}}"
                         , index, Carpos.x, Carpos.y, Carpos.z, Carrot.x, Carrot.y, Carrot.z);
                         socket.Emit("ShipRefresh", new JSONObject(c));
                     }
@@ -108,28 +109,28 @@ public class Network : MonoBehaviour
 
         NetworkPlayer np = go.GetComponent<NetworkPlayer>();
 
-        players.Add(e.data["id"].ToString(), np);
-        go.GetComponent<NetworkPlayer>().ID = e.data["id"].ToString();
+        players.Add(e.data["id"].ToString().Replace("\"", ""), np);
+        go.GetComponent<NetworkPlayer>().ID = e.data["id"].ToString().Replace("\"", "");
     }
 
     void OnDisconnected(SocketIOEvent e)
     {
         Debug.Log("Player disconnected, id:" + e.data["id"]);
-        Destroy(players[e.data["id"].ToString()].gameObject);
-        players.Remove(e.data["id"].ToString());
+        Destroy(players[e.data["id"].ToString().Replace("\"", "")].gameObject);
+        players.Remove(e.data["id"].ToString().Replace("\"", ""));
     }
 
     void OnPosRefresh(SocketIOEvent e)
     {
-        string id = e.data["id"].ToString();
+        string id = e.data["id"].ToString().Replace("\"", "");
         NetworkPlayer np = players[id];
 
-        Vector3 posPacket = new Vector3(float.Parse(e.data["x"].ToString().Replace("\"", "")), float.Parse(e.data["y"].ToString().Replace("\"", "")), float.Parse(e.data["z"].ToString().Replace("\"", "")));
-        Vector3 rot = new Vector3(float.Parse(e.data["rx"].ToString().Replace("\"", "")), float.Parse(e.data["ry"].ToString().Replace("\"", "")), float.Parse(e.data["rz"].ToString().Replace("\"", "")));
-        Vector3 speedPacket = new Vector3(float.Parse(e.data["sx"].ToString().Replace("\"", "")), float.Parse(e.data["sy"].ToString().Replace("\"", "")), float.Parse(e.data["sz"].ToString().Replace("\"", "")));
+        Vector3 posPacket = new Vector3(float.Parse(e.data["x"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture), float.Parse(e.data["y"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture), float.Parse(e.data["z"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture));
+        Vector3 rot = new Vector3(float.Parse(e.data["rx"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture), float.Parse(e.data["ry"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture), float.Parse(e.data["rz"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture));
+        Vector3 speedPacket = new Vector3(float.Parse(e.data["sx"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture), float.Parse(e.data["sy"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture), float.Parse(e.data["sz"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture));
 
-        float speed = float.Parse(e.data["speed"].ToString().Replace("\"", ""));
-        float healt = float.Parse(e.data["healt"].ToString().Replace("\"", ""));
+        float speed = float.Parse(e.data["speed"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture);
+        float healt = float.Parse(e.data["healt"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture);
         string n = e.data["nick"].ToString().Replace("\"", "");
         bool aim = bool.Parse(e.data["aim"].ToString().Replace("\"", ""));
         bool iV = bool.Parse(e.data["inVehicle"].ToString().Replace("\"", ""));
@@ -141,7 +142,7 @@ public class Network : MonoBehaviour
     }
     public void Shoot(Vector3 from, Vector3 dir, float damage)
     {
-        string str = string.Format("{{\"fx\":\"{0}\", \"fy\":\"{1}\", \"fz\":\"{2}\", \"dx\":\"{3}\", \"dy\":\"{4}\", \"dz\":\"{5}\", \"damage\":\"{6}\"}}"
+        string str = string.Format(CultureInfo.InvariantCulture, "{{\"fx\":\"{0}\", \"fy\":\"{1}\", \"fz\":\"{2}\", \"dx\":\"{3}\", \"dy\":\"{4}\", \"dz\":\"{5}\", \"damage\":\"{6}\"}}"
                     , from.x, from.y, from.z, dir.x, dir.y, dir.z, damage);
         socket.Emit("Shoot", new JSONObject(str));
         Debug.Log("Shoot");
@@ -150,9 +151,9 @@ public class Network : MonoBehaviour
     void OnShooting(SocketIOEvent e)
     {
         Debug.Log("Shooting");
-        float damage = float.Parse(e.data["damage"].ToString().Replace("\"", ""));
-        Vector3 from = new Vector3(float.Parse(e.data["fx"].ToString().Replace("\"", "")), float.Parse(e.data["fy"].ToString().Replace("\"", "")), float.Parse(e.data["fz"].ToString().Replace("\"", "")));
-        Vector3 dir = new Vector3(float.Parse(e.data["dx"].ToString().Replace("\"", "")), float.Parse(e.data["dy"].ToString().Replace("\"", "")), float.Parse(e.data["dz"].ToString().Replace("\"", "")));
+        float damage = float.Parse(e.data["damage"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture);
+        Vector3 from = new Vector3(float.Parse(e.data["fx"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture), float.Parse(e.data["fy"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture), float.Parse(e.data["fz"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture));
+        Vector3 dir = new Vector3(float.Parse(e.data["dx"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture), float.Parse(e.data["dy"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture), float.Parse(e.data["dz"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture));
         RaycastHit hit;
         if (Physics.Raycast(from, dir, out hit, Mathf.Infinity))
         {
@@ -179,8 +180,8 @@ public class Network : MonoBehaviour
         string driver = e.data["driver"].ToString().Replace("\"", "");
 
         bool inUse = bool.Parse(e.data["inUse"].ToString().Replace("\"", ""));
-        Vector3 posPacket = new Vector3(float.Parse(e.data["x"].ToString().Replace("\"", "")), float.Parse(e.data["y"].ToString().Replace("\"", "")), float.Parse(e.data["z"].ToString().Replace("\"", "")));
-        Vector3 rot = new Vector3(float.Parse(e.data["rx"].ToString().Replace("\"", "")), float.Parse(e.data["ry"].ToString().Replace("\"", "")), float.Parse(e.data["rz"].ToString().Replace("\"", "")));
+        Vector3 posPacket = new Vector3(float.Parse(e.data["x"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture), float.Parse(e.data["y"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture), float.Parse(e.data["z"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture));
+        Vector3 rot = new Vector3(float.Parse(e.data["rx"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture), float.Parse(e.data["ry"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture), float.Parse(e.data["rz"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture));
         if (id < 0)
         {
             return;
@@ -212,8 +213,8 @@ public class Network : MonoBehaviour
         string driver = e.data["driver"].ToString().Replace("\"", "");
 
         bool inUse = bool.Parse(e.data["inUse"].ToString().Replace("\"", ""));
-        Vector3 posPacket = new Vector3(float.Parse(e.data["x"].ToString().Replace("\"", "")), float.Parse(e.data["y"].ToString().Replace("\"", "")), float.Parse(e.data["z"].ToString().Replace("\"", "")));
-        Vector3 rot = new Vector3(float.Parse(e.data["rx"].ToString().Replace("\"", "")), float.Parse(e.data["ry"].ToString().Replace("\"", "")), float.Parse(e.data["rz"].ToString().Replace("\"", "")));
+        Vector3 posPacket = new Vector3(float.Parse(e.data["x"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture), float.Parse(e.data["y"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture), float.Parse(e.data["z"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture));
+        Vector3 rot = new Vector3(float.Parse(e.data["rx"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture), float.Parse(e.data["ry"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture), float.Parse(e.data["rz"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture));
         if (id < 0)
         {
             return;
@@ -258,7 +259,7 @@ public class Network : MonoBehaviour
     }
     public void AddVehicle(Vector3 pos, int type, int price)
     {
-        string c = String.Format("{{\"driver\":\"none\", \"inUse\":\"false\", \"x\":\"{0}\", \"y\":\"{1}\", \"z\":\"{2}\", \"rx\":\"{3}\", \"ry\":\"{4}\", \"rz\":\"{5}\", \"price\":\"{6}\"}}"
+        string c = String.Format(CultureInfo.InvariantCulture, "{{\"driver\":\"none\", \"inUse\":\"false\", \"x\":\"{0}\", \"y\":\"{1}\", \"z\":\"{2}\", \"rx\":\"{3}\", \"ry\":\"{4}\", \"rz\":\"{5}\", \"price\":\"{6}\"}}"
             , pos.x, pos.y, pos.z, 0, 0, 0, price);
         if (type == 0)
         {
@@ -291,7 +292,7 @@ public class Network : MonoBehaviour
     }
     void OnAddItem(SocketIOEvent e)
     {
-        Vector3 posPacket = new Vector3(float.Parse(e.data["x"].ToString().Replace("\"", "")), float.Parse(e.data["y"].ToString().Replace("\"", "")), float.Parse(e.data["z"].ToString().Replace("\"", "")));
+        Vector3 posPacket = new Vector3(float.Parse(e.data["x"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture), float.Parse(e.data["y"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture), float.Parse(e.data["z"].ToString().Replace("\"", ""), CultureInfo.InvariantCulture));
         GameObject id = Instantiate(ItemDropPrefab, posPacket, Quaternion.identity);
 
         id.GetComponent<ItemDrop>().SpriteId =int.Parse(e.data["SID"].ToString().Replace("\"",""));
@@ -302,7 +303,7 @@ public class Network : MonoBehaviour
     public void AddItem(int sid, int am)
     {
         Vector3 pos = LocalPlayerPrefab.transform.position + LocalPlayerPrefab.transform.forward;
-        string l = String.Format("{{\"SID\":\"{0}\",\"AM\":\"{1}\", \"x\":\"{2}\", \"y\":\"{3}\", \"z\":\"{4}\"}}"
+        string l = String.Format(CultureInfo.InvariantCulture, "{{\"SID\":\"{0}\",\"AM\":\"{1}\", \"x\":\"{2}\", \"y\":\"{3}\", \"z\":\"{4}\"}}"
          , sid,am,pos.x,pos.y,pos.z);
         GameObject id = Instantiate(ItemDropPrefab,pos,Quaternion.identity);
         id.GetComponent<ItemDrop>().SpriteId = sid;

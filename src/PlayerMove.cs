@@ -118,6 +118,7 @@ public class PlayerMove : MonoBehaviour
 
 			textPrint += "</size>";
 			rb.velocity = new Vector3(0, rb.velocity.y, 0);
+			v = 0;
 			return;
 		}
 

@@ -38,7 +38,7 @@ public class Weapon : MonoBehaviour
         }
 		else
         {
-			canShot = true;
+			canShot = !recharging;
 		}
 		
 		if(canShot)

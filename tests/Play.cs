@@ -69,13 +69,15 @@ static class Play
 
     public static int Money(string nick) => (int)Sql("SELECT `money` FROM `users` WHERE `nickname`=@nick", nick).ExecuteScalar();
 
+    public static string Email(string nick) => (string)Sql("SELECT `email` FROM `users` WHERE `nickname`=@nick", nick).ExecuteScalar();
+
     public static string Login(string nick) => $"type LoginNick {nick}; type LoginPassword secret; click Login; frames 10";
 }
 
 static class Two
 {
-    // Two players on one game server stand-in; the second starts a moment after the first.
-    public static (string, string) Play(string first, string second)
+    // Two players on one game server stand-in; the second starts a moment after the first. Returns what each printed, and the server.
+    public static (string, string, string) Play(string first, string second)
     {
         string server = global::Play.Server(out var process);
         using (process)
@@ -85,7 +87,7 @@ static class Two
             string b = global::Play.Player(second, server).Result;
             string output = a.Result;
             process.Kill();
-            return (output, b);
+            return (output, b, process.StandardOutput.ReadToEnd());
         }
     }
 }

@@ -17,6 +17,10 @@ public class RulesTests
     [Fact]
     public void InventoryStacksStackableItemsAndReadsBackItsString()
     {
+        var net = new GameObject("Network");
+        net.AddComponent<SocketIO.SocketIOComponent>().url = "http://127.0.0.1:1";
+        net.AddComponent<Network>();
+        Frames(1);
         var im = new GameObject("Player").AddComponent<InventoryManager>();
         im.itemsDB = new[] { new InventoryManager.ItemPref { stackeable = true }, new InventoryManager.ItemPref() };
         im.AddItem(0, 2);

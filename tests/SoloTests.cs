@@ -11,9 +11,11 @@ public class SoloTests
     public void WalkRunTurnAndSwitchPerspective()
     {
         string output = Play.Run($"{Guest}; hold w; frames 20; release w; hold left shift; hold w; frames 10; release w; release left shift; " +
-            "mouse 90 0; hold w; frames 10; release w; show Player; press r; frames 2; mouse 180 0; frames 2; show Player; show HealtBar; show HealtText");
+            "mouse 90 0; hold w; frames 10; release w; show Player; press r; frames 2; mouse 180 0; frames 2; show Player; show HealtBar; show HealtText; " +
+            "hold w; frames 5; press i; frames 20; release w; show Player");
         Assert.Contains("Player active=True position=(0.90, 0.00, 4.10) rotation=(0.00, 90.00, 0.00)", output);
         Assert.Matches("Player active=True position=\\(0.90, 0.00, 4.10\\) rotation=\\(0.00, 180.00, 0.00\\)(.|\n)*FPSCamera active=True", output);
+        Assert.Contains("Player active=True position=(0.90, 0.00, 3.60) rotation=(0.00, 180.00, 0.00)", output);
         Assert.Contains("HealtBar active=True position=(0.00, 0.00, 0.00) rotation=(0.00, 0.00, 0.00) size=(250.00, 0.00)", output);
         Assert.Contains("text=\"100\"", output);
     }
@@ -44,8 +46,7 @@ public class SoloTests
             "mousedown 0; frames 60; show Hand; frames 36; show Hand; frames 40; mouseup 0; show Bullet(Clone); show Hand; press q; frames 5; show Rifle; show Hand");
         string[] parts = output.Split("Hand active");
         Assert.Matches("Pistol active=False(.|\n)*Rifle active=True", parts[1]);
-        Assert.Equal(new[] { 5, 0 }, parts[1..3].Select(p => Regex.Matches(p, "\nShoot\n").Count));
-        Assert.True(Regex.Matches(parts[3], "\nShoot\n").Count > 0);
+        Assert.Equal(new[] { 5, 0, 3 }, parts[1..4].Select(p => Regex.Matches(p, "\nShoot\n").Count));
         Assert.Matches("Bullet\\(Clone\\) active=True position=\\(0.40, 0.50, [1-9]\\d\\d\\.", output);
         Assert.Contains("Rifle active=True position=(0.40, 0.50, 5.40)", output);
         Assert.Matches("^=True.*\n  Pistol active=True.*\n    Canon.*\nApplication", parts[^1]);
@@ -54,7 +55,7 @@ public class SoloTests
     [Fact]
     public void TheCarSteersTheShipFliesAndShiftLeavesBeside()
     {
-        var (car, ship) = Two.Play($"{Play.Login(Play.Account(1000))}; hold w; frames 95; release w; frames 10; press e; frames 2; hold w; hold d; frames 20; release w; frames 1; show Car(Clone); release d; press left shift; frames 2; show Player",
+        var (car, ship, _) = Two.Play($"{Play.Login(Play.Account(1000))}; hold w; frames 95; release w; frames 10; press e; frames 2; hold w; hold d; frames 20; release w; frames 1; show Car(Clone); release d; press left shift; frames 2; show Player",
             $"{Play.Login(Play.Account(1000))}; hold s; frames 95; release s; frames 10; mouse 180 0; frames 2; press e; frames 2; hold w; hold a; frames 25; release a; release w; frames 1; show Ship(Clone); press left shift; frames 2; show Player");
         Assert.Contains("Car(Clone) active=True position=(0.40, 0.00, 17.97) rotation=(0.00, 12.00, 0.00)", car);
         Assert.Contains("Visual active=True position=(-0.27, -0.50, 19.65) rotation=(0.00, 42.00, 0.00)", car);

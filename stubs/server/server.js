@@ -54,7 +54,10 @@ io.on('connection', (socket) => {
     if (index >= 0 && index < items.length) items.splice(index, 1);
     socket.broadcast.emit('DestroyItem', data);
   });
-  socket.on('RefreshInventory', (data) => { socket.data.inventory = data.inventory; });
+  socket.on('RefreshInventory', (data) => {
+    socket.data.inventory = data.inventory;
+    console.log('inventory of ' + id + ': ' + data.inventory);
+  });
   socket.on('disconnect', () => io.emit('disconnected', { id }));
 });
 
