@@ -1,4 +1,4 @@
-// Jobs 1 to 3: register, log in, play as a guest, run from the start as a player runs it.
+// The menu: register, log in, play as a guest, run from the start as a player runs it.
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;

@@ -1,4 +1,4 @@
-// The rules the jobs rest on, through the scripts on the engine stand-in.
+// The rules the game rests on, through the scripts on the engine stand-in.
 using System.Collections.Generic;
 using UnityEngine;
 using Xunit;

@@ -1,4 +1,4 @@
-// A player's own jobs (5, 6, 7, 8, 11, 12, 13), run from the start as a player runs it.
+// What one player does alone (walking, zones, inventory, weapons, vehicles, the NPC, the wheel), run from the start as a player runs it.
 using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;

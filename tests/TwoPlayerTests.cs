@@ -1,4 +1,4 @@
-// Jobs between players (4, 9, 10, and the parts of 7 and 11 that cross), two players run from the start on one game server stand-in.
+// What passes between players (seeing each other, shots, bought vehicles, dropped items, driving), two players run from the start on one game server stand-in.
 using Xunit;
 
 public class TwoPlayerTests
