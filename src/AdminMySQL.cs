@@ -8,21 +8,21 @@ public class AdminMySQL : MonoBehaviour
 {
     public string DBServer, DBName, DBUser, DBPassword;
 
-    private string ConnectionLog;
+    private string ConnectionString;
 
     MySqlConnection connection;
 
 
     void Start()
     {
-        ConnectionLog = string.Format(@"Server={0};database={1};UID={2};password={3};old guids=true", DBServer.ToString(), DBName.ToString(), DBUser.ToString(), DBPassword.ToString());
+        ConnectionString = string.Format(@"Server={0};database={1};UID={2};password={3};old guids=true", DBServer.ToString(), DBName.ToString(), DBUser.ToString(), DBPassword.ToString());
         Debug.Log(string.Format(@"Server={0};database={1};UID={2}", DBServer, DBName, DBUser));
         ConnectToServer();
     }
 
     void ConnectToServer()
     {
-        connection = new MySqlConnection(ConnectionLog);
+        connection = new MySqlConnection(ConnectionString);
         try
         {
             connection.Open();
@@ -46,10 +46,10 @@ public class AdminMySQL : MonoBehaviour
         cmd.CommandText = string.Format(@"INSERT INTO {0}", _insert);
         return cmd.ExecuteReader();
     }
-    public MySqlDataReader UpdateRow(string _insert, int value, string nick)
+    public MySqlDataReader UpdateRow(string _update, int value, string nick)
     {
         MySqlCommand cmd = connection.CreateCommand();
-        cmd.CommandText = string.Format(@"UPDATE {0}",_insert);
+        cmd.CommandText = string.Format(@"UPDATE {0}",_update);
         cmd.Parameters.AddWithValue("@money", value);
         cmd.Parameters.AddWithValue("@nick", nick);
         return cmd.ExecuteReader();

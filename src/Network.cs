@@ -238,9 +238,9 @@ public class Network : MonoBehaviour
             players[driver].gameObject.transform.position = posPacket;
         }
     }
-    public void CloseCar(int shipId)
+    public void CloseCar(int carId)
     {
-        string c = String.Format("{{\"id\":\"{0}\"}}", shipId);
+        string c = String.Format("{{\"id\":\"{0}\"}}", carId);
         if (LocalPlayerPrefab.GetComponent<PlayerMove>().vehicleType == 0)
         {
             socket.Emit("CloseCar", new JSONObject(c));
