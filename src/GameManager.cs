@@ -100,7 +100,6 @@ public class GameManager : MonoBehaviour
             return;
         }
         result.Close();
-        query = string.Empty;
         query = string.Format("`users` WHERE `email` = '{0}'", MySqlHelper.EscapeString(REmail));
         MySqlDataReader result2 = ASql.Select(query);
         if (result2.HasRows) {

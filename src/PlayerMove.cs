@@ -353,24 +353,18 @@ public class PlayerMove : MonoBehaviour
     {
         money += amount;
         AdminMySQL db = GameObject.Find("GameManager").GetComponent<AdminMySQL>();
-        string query = string.Format("`users` SET `money`=@money WHERE `nickname`=@nick", money, nick);
+        string query = "`users` SET `money`=@money WHERE `nickname`=@nick";
         MySql.Data.MySqlClient.MySqlDataReader result = db.UpdateRow(query, money, nick);
-        if (result.HasRows)
-            result.Close();
-        else
-            result.Close();
+        result.Close();
     }
 
 	public void SubtractMoney(int amount)
     {
         money -= amount;
         AdminMySQL db = GameObject.Find("GameManager").GetComponent<AdminMySQL>();
-        string query = string.Format("`users` SET `money`=@money WHERE `nickname`=@nick", money, nick);
+        string query = "`users` SET `money`=@money WHERE `nickname`=@nick";
         MySql.Data.MySqlClient.MySqlDataReader result = db.UpdateRow(query, money, nick);
-        if (result.HasRows)
-            result.Close();
-        else
-            result.Close();
+        result.Close();
     }
 
 }
