@@ -50,7 +50,7 @@ public class InventoryManager : MonoBehaviour
             for (int i = 0; i < inventory.Length; i++) {
                 if (inventory[i].SpriteId == id && inventory[i].Amount != 0) {
                     inventory[i] = new Item(id, inventory[i].Amount+Amount);
-                    FindObjectOfType<Network>().RefreshInventoryC(ToStringInventory());
+                    EmitInventory();
                     return;
                 }
             }
@@ -59,7 +59,7 @@ public class InventoryManager : MonoBehaviour
         for (int i = 0; i < inventory.Length; i++){
             if (inventory[i].Amount == 0) {
                 inventory[i] = new Item(id, Amount);
-                FindObjectOfType<Network>().RefreshInventoryC(ToStringInventory());
+                EmitInventory();
                 return;
             }
         }
